@@ -207,7 +207,7 @@ public class HubLogicScript : MonoBehaviour
                 ghostPiecesArray[ghostIndex].GetComponent<GhostFadeScript>().BeginFadeIn(clickPos.x, clickPos.y);
                 ghostIndex++;
                 ghostIndex %= ghostPiecesArray.Length;
-                AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClips.CLIP_UI_SWIPE);
+                AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_NULLPRESS);
 
                 swipeStartX = clickPos.x;
                 swipeVelocity = 0;
@@ -219,7 +219,7 @@ public class HubLogicScript : MonoBehaviour
             {
                 if (hit.transform.gameObject.GetComponent<NodeSelectScript>().postcardNodeState == NodeSelectScript.PostcardNodeState.PCARD_LOCKED)
                 {
-                    AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClips.CLIP_WIN_SOUND2);
+                    AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_NODE_NOT_AVAILABLE);
                     return;
                 }
                 else
@@ -233,7 +233,7 @@ public class HubLogicScript : MonoBehaviour
                             Debug.Log("Already there!");
                         }
 
-                        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClips.CLIP_UI_DRAG);
+                        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_SELECT_LEVEL);
                         LevelProgressControl.control.puzzleReturnId = -1;
                         SceneManager.LoadScene(hit.transform.gameObject.GetComponent<NodeSelectScript>().targetPostcardSceneName);
                         return;
@@ -243,7 +243,7 @@ public class HubLogicScript : MonoBehaviour
                         PrepareSplineWalk(hit.transform.gameObject.GetComponent<NodeSelectScript>().refSplineRatio);
                         selectedPostcard = hit.transform.gameObject;
                         nodeDialog.GetComponent<NodeDialogScript>().finishSlideCallback = NodeArrivalDialogClearedCallback;
-                        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClips.CLIP_UI_CLICK1);
+                        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_WALK);
                     }
                 }
             }
@@ -338,8 +338,8 @@ public class HubLogicScript : MonoBehaviour
             return;
         }
 
-        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClips.CLIP_UI_CLICK2);
-        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClips.CLIP_UI_DRAG2);
+        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_PRESS_BUTTON);
+        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_CHAPTER_SLIDE);
 
         backButton.interactable = false;
         nextButton.interactable = false;
@@ -369,8 +369,8 @@ public class HubLogicScript : MonoBehaviour
             return;
         }
 
-        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClips.CLIP_UI_CLICK2);
-        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClips.CLIP_UI_DRAG2);
+        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_PRESS_BUTTON);
+        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_CHAPTER_SLIDE);
 
         backButton.interactable = false;
         nextButton.interactable = false;
@@ -451,7 +451,7 @@ public class HubLogicScript : MonoBehaviour
 
     public void GoBack()
     {
-        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClips.CLIP_UI_CLICK2);
+        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_PRESS_BUTTON);
         SceneManager.LoadScene("Main-Menu");
     }
 
@@ -487,8 +487,8 @@ public class HubLogicScript : MonoBehaviour
         // showing.
         if (selectedPostcard.GetComponent<NodeSelectScript>().postcardNodeState == NodeSelectScript.PostcardNodeState.PCARD_AVAILABLE)
         {
-            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClips.CLIP_UI_DRAG);
-            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClips.CLIP_UI_DRAG2);
+            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_SELECT_LEVEL);
+            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_CHAPTER_SLIDE);
             nodeDialogText.GetComponent<TextMesh>().text = selectedPostcard.GetComponent<NodeSelectScript>().dialogRevealText;
             nodeDialogText.GetComponent<TextMesh>().text = nodeDialogText.GetComponent<TextMesh>().text.Replace(@"\n", "\n");
             nodeDialog.GetComponent<NodeDialogScript>().SlideIn();

@@ -60,7 +60,7 @@ public class KitzelAnimation : MonoBehaviour
 
 	public void KitzelAudioCallback ()
 	{
-		AudioMgr.audioMgr.PlayClipOneShot ((int)AudioMgr.AudioClips.CLIP_TAKE_PHOTO);
+		AudioMgr.audioMgr.PlayClipOneShot ((int)AudioMgr.AudioClipId.CLIP_INTRO_KITZEL);
 	}
 
 }

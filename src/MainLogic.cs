@@ -558,12 +558,12 @@ public class MainLogic : MonoBehaviour
                                     int result = emoticonSprite.GetComponent<EmoticonScript>().Touched();
                                     if(result == 3)
                                     {
-                                        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.CAT_PURR);
+                                        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_CAT_PURR);
                                     }
                                     else
                                     if(result == 4)
                                     {
-                                        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.CAT_MEOW);
+                                        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_CAT_GROWL);
                                     }
                                     // we dont want to pick up cat
                                 }
@@ -607,7 +607,7 @@ public class MainLogic : MonoBehaviour
                                     appliedTouchYOffset = touchYOffset;
                                 }
 
-                                AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.PIECE_SELECT);
+                                AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_PIECE_FROM_TRAY);
                                 selectedPiece.GetComponent<PieceScript>().pieceState = PieceScript.PieceState.PIECE_SELECTED;
                                 dragInputState = DragInputState.DRAG_HELD;
 
@@ -675,7 +675,7 @@ public class MainLogic : MonoBehaviour
                                 // The ghost effects are reused round-robin, so the fastest taps
                                 // recycle the oldest ghost first.
                                 ghostIndex %= ghostPiecesArray.Length;
-                                AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.UI_BONG);
+                                AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_NULLPRESS);
 
                             }
                         }
@@ -763,7 +763,7 @@ public class MainLogic : MonoBehaviour
                     isScaling = true;
                     scaleState = ScaleState.SCALE_DOWN;
                     
-                    AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.PIECE_RELEASE);
+                    AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_PIECE_TO_TRAY);
 
                     // emoticon update
                     emoticonSprite.GetComponent<EmoticonScript>().Wrong();
@@ -798,7 +798,7 @@ public class MainLogic : MonoBehaviour
 
 
                     particlesPlacePiece.Play();
-                    AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.PIECE_PLACE);
+                    AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_PIECE_TO_GRID);
                 }
                 
                 
@@ -941,7 +941,7 @@ public class MainLogic : MonoBehaviour
                             UpdatePieceSolutionGridData(selectedPiece.GetComponent<PieceScript>().pieceIndex, 
                                                         pieceScriptsArray[selectedPiece.GetComponent<PieceScript>().pieceIndex].pieceIndex);
                             flagSelectedPiece = false;
-                            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.SKID);
+                            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_PIECE_OVERLAP);
                         }
                         else
                         {
@@ -1057,7 +1057,7 @@ public class MainLogic : MonoBehaviour
 
                     StopCoroutine("HintButtonScaleSchedule");
 
-                    AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.PUZZLE_COMPLETE);
+                    AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_CHEER);
 
                     LevelProgressControl.control.completeArray[LevelProgressControl.control.currentLevelId] = 1;
                     LevelProgressControl.control.attemptsTakenArray[LevelProgressControl.control.currentLevelId]++;
@@ -1112,7 +1112,7 @@ public class MainLogic : MonoBehaviour
 
             if(hintIndexList.Count > 0)
             {
-                AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.HINT_REVEALED);
+                AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_HINT_OK);
                 isHinting = true;
                 // The local count and the saved hint pot are decremented together, and both must
                 // stay in step.
@@ -1124,7 +1124,7 @@ public class MainLogic : MonoBehaviour
         }
         else
         {
-            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.RESULT_ERROR);
+            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_HINT_NONE);
         }
     }
 
@@ -1137,7 +1137,7 @@ public class MainLogic : MonoBehaviour
         // A full reveal also costs one hint.
         if(numHints > 0)
         {
-            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.HINT_REVEALED);
+            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_HINT_OK);
             isHinting = true;
             numHints--;
             LevelProgressControl.control.hintPotCount--;
@@ -1146,7 +1146,7 @@ public class MainLogic : MonoBehaviour
         }
         else
         {
-            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.RESULT_ERROR);
+            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_HINT_NONE);
         }
     }
     
@@ -1184,7 +1184,7 @@ public class MainLogic : MonoBehaviour
         }
 
         dialogGel.GetComponent<Animation>().Play("Fade-In-Gel");   
-        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.UI_FADE_TRANSITION_ONE_SHOT);
+        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_CHAPTER_SLIDE);
 
         emoticonSprite.GetComponent<EmoticonScript>().Indecision();
 
@@ -1199,7 +1199,7 @@ public class MainLogic : MonoBehaviour
 
         dialogAdvertHint.GetComponent<Animation>().Play("Slide-BackDialog-Out");   
         dialogGel.GetComponent<Animation>().Play("Fade-Out-Gel");   
-        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.UI_FADE_TRANSITION_ONE_SHOT);
+        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_CHAPTER_SLIDE);
 
         emoticonSprite.GetComponent<EmoticonScript>().Heart(true);
 
@@ -1223,7 +1223,7 @@ public class MainLogic : MonoBehaviour
                 Debug.Log("ButtonHint");
             }
 
-            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.UI_HINT_BUTTON);
+            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_PRESS_BUTTON);
             ShowHintSelectionDialog();
         }
     }
@@ -1234,7 +1234,7 @@ public class MainLogic : MonoBehaviour
         {
             dialogAreYouSure.GetComponent<Animation>().Play("Slide-BackDialog-In");   
             dialogGel.GetComponent<Animation>().Play("Fade-In-Gel");
-            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.UI_FADE_TRANSITION_ONE_SHOT);
+            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_CHAPTER_SLIDE);
 
             emoticonSprite.GetComponent<EmoticonScript>().Indecision();
             
@@ -1267,7 +1267,7 @@ public class MainLogic : MonoBehaviour
         
         dialogAreYouSure.GetComponent<Animation>().Play("Slide-BackDialog-Out");
         dialogGel.GetComponent<Animation>().Play("Fade-Out-Gel");      
-        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.UI_FADE_TRANSITION_ONE_SHOT);
+        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_CHAPTER_SLIDE);
 
         emoticonSprite.GetComponent<EmoticonScript>().Heart(true);
 
@@ -1275,7 +1275,7 @@ public class MainLogic : MonoBehaviour
         hintButton.interactable = true;
         
         suspendInteraction = false;
-        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.CAT_PURR);
+        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_CAT_PURR);
     }
 
     /// <summary>
@@ -1307,7 +1307,7 @@ public class MainLogic : MonoBehaviour
     {
         dialogSuggestHint.GetComponent<Animation>().Play("Slide-BackDialog-In");
         dialogGel.GetComponent<Animation>().Play("Fade-In-Gel");
-        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.UI_FADE_TRANSITION_ONE_SHOT);
+        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_CHAPTER_SLIDE);
 
         backButton.interactable = false;
         hintButton.interactable = false;
@@ -1319,7 +1319,7 @@ public class MainLogic : MonoBehaviour
     {
         dialogSuggestHint.GetComponent<Animation>().Play("Slide-BackDialog-Out");
         dialogGel.GetComponent<Animation>().Play("Fade-Out-Gel");
-        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.UI_FADE_TRANSITION_ONE_SHOT);
+        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_CHAPTER_SLIDE);
 
         emoticonSprite.GetComponent<EmoticonScript>().Heart(true);
 
@@ -1694,7 +1694,7 @@ public class MainLogic : MonoBehaviour
         isScaling = true;
         scaleState = ScaleState.SCALE_DOWN;
 
-        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.PIECE_RELEASE);
+        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_PIECE_TO_TRAY);
 
         // emoticon update
         emoticonSprite.GetComponent<EmoticonScript>().Wrong();
@@ -1843,7 +1843,7 @@ public class MainLogic : MonoBehaviour
         {
             fullStarsArray[0].GetComponent<SpriteRenderer>().enabled = true;
             fullStarsArray[0].GetComponent<RadialParticlesScript>().Reset(false);
-            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.FIRE_WORK_3);
+            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_RX_STAR_1);
         }
 
         yield return new WaitForSeconds(0.2f);
@@ -1852,7 +1852,7 @@ public class MainLogic : MonoBehaviour
         {
             fullStarsArray[1].GetComponent<SpriteRenderer>().enabled = true;
             fullStarsArray[1].GetComponent<RadialParticlesScript>().Reset(false);
-            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.FIRE_WORK_4);
+            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_RX_STAR_2);
         }
 
         yield return new WaitForSeconds(0.2f);
@@ -1861,7 +1861,7 @@ public class MainLogic : MonoBehaviour
         {
             fullStarsArray[2].GetComponent<SpriteRenderer>().enabled = true;
             fullStarsArray[2].GetComponent<RadialParticlesScript>().Reset(false);
-            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.FIRE_WORK_5);
+            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_RX_STAR_3);
 
         }
 
@@ -1953,7 +1953,7 @@ public class MainLogic : MonoBehaviour
         }    
         else
         {
-            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.RESULT_ERROR);
+            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_HINT_NONE);
         }    
     }
 
@@ -1966,7 +1966,7 @@ public class MainLogic : MonoBehaviour
             {
                 Debug.Log("The ad was successfully shown.");
             }
-            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.PURCHASING);
+            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_COLLECT_HINT);
             // Only a fully watched ad grants hints. The count is reloaded from the saved pot so
             // both stay equal.
             LevelProgressControl.control.RewardHintPot(2);
@@ -1981,7 +1981,7 @@ public class MainLogic : MonoBehaviour
             {
                 Debug.Log("The ad was skipped before reaching the end.");
             }
-            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.RESULT_ERROR);
+            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_HINT_NONE);
             ClearHintSelectionDialog();
             break;
         case ShowResult.Failed:
@@ -1989,7 +1989,7 @@ public class MainLogic : MonoBehaviour
             {
                 Debug.LogError("The ad failed to be shown.");
             }
-            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.ClipId.RESULT_ERROR);
+            AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_HINT_NONE);
             ClearHintSelectionDialog();
             break;
         }

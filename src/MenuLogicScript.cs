@@ -32,11 +32,11 @@ public class MenuLogicScript : MonoBehaviour {
 		// Start the menu track if nothing plays. Otherwise queue it and fade out the current
 		// track, unless the menu track is already playing.
 		if (!MusicMgr.musicMgr.m_audioTrackSrc.isPlaying) {
-			MusicMgr.musicMgr.PlayTrack((int)TRACK.MENU_TRACK, true);
+			MusicMgr.musicMgr.PlayTrack((int)MusicMgr.MusicTracks.MUSIC_MENU, true);
 		}
 		else {
-			if (MusicMgr.musicMgr.currentTrack != TRACK.MENU_TRACK) {
-				MusicMgr.musicMgr.PreparePendingTrack((int)TRACK.MENU_TRACK, true);
+			if (MusicMgr.musicMgr.currentTrack != MusicMgr.MusicTracks.MUSIC_MENU) {
+				MusicMgr.musicMgr.PreparePendingTrack((int)MusicMgr.MusicTracks.MUSIC_MENU, true);
 				MusicMgr.musicMgr.FadeOutTrack();
 			}
 		}
@@ -64,7 +64,7 @@ public class MenuLogicScript : MonoBehaviour {
 				// 0, the oldest. At least one "ghostpiece" object must exist.
 				ghostIndex %= ghostPiecesArray.Length;
 				
-				AudioMgr.audioMgr.PlayClipOneShot((int)CLIP.BUBBLE_BURST_04);
+				AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_NULLPRESS);
 			}
 		}
 		
@@ -98,18 +98,18 @@ public class MenuLogicScript : MonoBehaviour {
 	}
 	
 	public void GotoOptions() {
-		AudioMgr.audioMgr.PlayClipOneShot((int)CLIP.DRAG_CLICK_02);
+		AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_PRESS_BUTTON);
 		
 		SceneManager.LoadScene("Options");
 	}
 
 	public void GotoShop() {
-		AudioMgr.audioMgr.PlayClipOneShot((int)CLIP.DRAG_CLICK_02);
+		AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_PRESS_BUTTON);
 		SceneManager.LoadScene("Shoppe");
 	}
 	
 	public void GotoNodemap() {
-		AudioMgr.audioMgr.PlayClipOneShot((int)CLIP.DRAG_CLICK_02);
+		AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_PRESS_BUTTON);
 		//	Signal to new nodemap scene that we have not just visited a pcard to return here.
 		//	This triggers the nodemap coming at the usual start position ...
 		LevelProgressControl.control.postcardReturnId = -1;

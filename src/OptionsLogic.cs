@@ -101,7 +101,7 @@ public class OptionsLogic : MonoBehaviour {
 				ghostIndex++;
 				// Ring over the ghost pieces; needs at least one "ghostpiece" object.
 				ghostIndex %= ghostPiecesArray.Length;
-				AudioMgr.audioMgr.PlayClipOneShot((int)CLIP.BUBBLE_BURST_04);
+				AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_NULLPRESS);
 			}
 		}
 		
@@ -125,7 +125,7 @@ public class OptionsLogic : MonoBehaviour {
 	
 	/*	Return to main menu scene */
 	public void GotoMainMenu() {
-		AudioMgr.audioMgr.PlayClipOneShot((int)CLIP.DRAG_CLICK_02);
+		AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_PRESS_BUTTON);
 		SceneManager.LoadScene("Main-Menu");
 	} //	GotoMainMenu()
 	
@@ -148,7 +148,7 @@ public class OptionsLogic : MonoBehaviour {
 			soundButton.image.sprite = audioStateSprites[(int)AUDIOSTATE.AUDIO_SOFF];
 		}
 		
-		AudioMgr.audioMgr.PlayClipOneShot((int)CLIP.STAR);
+		AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_MUTE);
 	} //	ToggleSound()
 	
 	
@@ -164,7 +164,7 @@ public class OptionsLogic : MonoBehaviour {
 			musicButton.image.sprite = audioStateSprites[(int)AUDIOSTATE.MUSIC_SOFF];
 		}
 		
-		AudioMgr.audioMgr.PlayClipOneShot((int)CLIP.STAR);
+		AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_MUTE);
 	} //	ToggleMusic()
 	
 	
@@ -180,8 +180,8 @@ public class OptionsLogic : MonoBehaviour {
 		backButton.interactable = false;
 		resetButton.interactable = false;
 		
-		AudioMgr.audioMgr.PlayClipOneShot((int)CLIP.DRAG_CLICK_02);
-		AudioMgr.audioMgr.PlayClipOneShot((int)CLIP.WHAM);
+		AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_PRESS_BUTTON);
+		AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_CHAPTER_SLIDE);
 	} //	ResetDataButton()
 	
 	
@@ -209,8 +209,8 @@ public class OptionsLogic : MonoBehaviour {
 		backButton.interactable = true;
 		resetButton.interactable = true;
 		
-		AudioMgr.audioMgr.PlayClipOneShot((int)CLIP.DRAG_CLICK_02);
-		AudioMgr.audioMgr.PlayClipOneShot((int)CLIP.WHAM);
+		AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_PRESS_BUTTON);
+		AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_CHAPTER_SLIDE);
 	} //	ResetConfirmYes()
 	
 	
@@ -227,8 +227,8 @@ public class OptionsLogic : MonoBehaviour {
 		backButton.interactable = true;
 		resetButton.interactable = true;
 		
-		AudioMgr.audioMgr.PlayClipOneShot((int)CLIP.DRAG_CLICK_02);
-		AudioMgr.audioMgr.PlayClipOneShot((int)CLIP.WHAM);
+		AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_PRESS_BUTTON);
+		AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_CHAPTER_SLIDE);
 	} //	ResetConfirmNo()
 	
 } // OptionLogic

@@ -69,7 +69,7 @@ public class PostcardLogic : MonoBehaviour {
 		}
 		
 		if ( MusicMgr.musicMgr.m_audioTrackSrc.isPlaying ) {
-			if ( MusicMgr.musicMgr.currentTrack != musicTrack ) {
+			if ( (int)MusicMgr.musicMgr.currentTrack != musicTrack ) {
 				MusicMgr.musicMgr.PreparePendingTrack( musicTrack, true );
 				MusicMgr.musicMgr.FadeOutTrack();
 			}
