@@ -91,10 +91,10 @@ public class EmoticonScript : MonoBehaviour {
 		moodScale += moodStep;
 		moodScale = Mathf.Clamp(moodScale,0.0f,1.0f);
 		lastMoveState = LastMoveResult.MOVE_CORRECT;
-		// The counter keeps falling while an emote is running; if it passes zero without an emote
-		// firing, it goes negative and no later move will trigger one.
+		// The counter keeps falling while an emote is running, so a count that passed zero then
+		// fires on the next move after the emote ends.
 		turnsUntilEmote--;
-		if (!isRunning && turnsUntilEmote==0)
+		if (!isRunning && turnsUntilEmote<=0)
 			StartSwapEmoticon();
 
 	}
@@ -110,7 +110,7 @@ public class EmoticonScript : MonoBehaviour {
 		moodScale = Mathf.Clamp(moodScale,0.0f,1.0f);
 		lastMoveState = LastMoveResult.MOVE_VALID_WRONG;
 		turnsUntilEmote--;
-		if (!isRunning && turnsUntilEmote==0)
+		if (!isRunning && turnsUntilEmote<=0)
 			StartSwapEmoticon();
 
 	}
@@ -125,7 +125,7 @@ public class EmoticonScript : MonoBehaviour {
 		moodScale = Mathf.Clamp(moodScale,0.0f,1.0f);
 		lastMoveState = LastMoveResult.MOVE_ALL_WRONG;
 		turnsUntilEmote--;
-		if (!isRunning && turnsUntilEmote==0)
+		if (!isRunning && turnsUntilEmote<=0)
 			StartSwapEmoticon();
 		return moodScale;
 		
@@ -162,9 +162,9 @@ public class EmoticonScript : MonoBehaviour {
 
 	public void CancelEmoticons() {
 		
-		// Stopping the coroutine skips its final step, so isRunning can stay true and block later
-		// automatic emotes.
+		// Stopping the coroutine skips its final step, so isRunning is cleared here instead.
 		StopCoroutine("ProcessSwapEmoticon");
+		isRunning = false;
 		emoticonState = EmoticonType.EMOTICON_NONE;
 		GetComponent<SpriteRenderer>().sprite = emoticonSprites[(int)emoticonState];
 		
