@@ -40,9 +40,10 @@ public abstract class EngineTest : IDisposable
 
 	protected static void Tap(float x, float y)
 	{
-		EngineHost.MouseDown(Scenes.Screen(x, y));
+		Vector2 at = Scenes.Screen(x, y);
+		EngineHost.MouseDown(at);
 		EngineHost.Step();
-		EngineHost.MouseUp(Scenes.Screen(x, y));
+		EngineHost.MouseUp(at);
 		EngineHost.Step();
 	}
 
