@@ -30,10 +30,12 @@ public abstract class EngineTest : IDisposable
 
 	protected static string ActiveScene => SceneManager.GetActiveScene().name;
 
-	// Loads a scene the way the game does, with the builder standing in for the scene asset.
+	// Loads a scene the way the game does, with the builder standing in for the scene asset once.
 	protected static void Load(string scene, Action build)
 	{
-		SceneManager.sceneLoaded += (s, m) => { if (s.name == scene) build(); };
+		System.Action<Scene, LoadSceneMode> once = null;
+		once = (s, m) => { SceneManager.sceneLoaded -= once; build(); };
+		SceneManager.sceneLoaded += once;
 		SceneManager.LoadScene(scene);
 		EngineHost.Step();
 	}
