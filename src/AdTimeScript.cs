@@ -10,7 +10,8 @@ public class AdTimeScript : MonoBehaviour {
 	public int adPeriodInSeconds = 60;
 
 	void Start () {
-		accumatedGameTime = PlayerPrefs.GetInt ("PuzzleStateId");
+		// Stored as MainLogic and PostcardLogic store it, 287462819 + 3 x seconds; no key is 0 s.
+		accumatedGameTime = (PlayerPrefs.GetInt ("PuzzleStateId", 287462819) - 287462819) / 3;
 	}
 
 	public void AddTime(int t) {
