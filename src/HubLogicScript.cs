@@ -291,9 +291,7 @@ public class HubLogicScript : MonoBehaviour
             }
         }
 
-        // Movement runs only while the ratio stays within 0..1. If a frame overshoots the
-        // tolerance window, the marker keeps going until it leaves that range and then stays in
-        // the moving state.
+        // Movement runs only while the ratio stays within 0..1.
         if (playerState == PlayerState.PLAYER_MOVING && splineRatioCurrent >= 0)
         {
             if (splineRatioCurrent <= 1)
@@ -310,10 +308,9 @@ public class HubLogicScript : MonoBehaviour
                 bezierPathRef.place2d(playerMarker.transform, splineRatioCurrent);
                 playerMarker.transform.rotation = Quaternion.identity;
 
-                // The tolerance must stay larger than playerSpeed times a frame's delta, or the
-                // marker can step right over the target. At speed 2 and 60 fps the step is about
-                // 0.033, more than twice 0.01.
-                if (Mathf.Abs(splineRatioCurrent - splineRatioTarget) < splineNodeHitTol)
+                // The window is at least one frame's step wide, so the marker cannot step right
+                // over the target: at speed 2 and 60 fps the step is about 0.033, over 0.01.
+                if (Mathf.Abs(splineRatioCurrent - splineRatioTarget) < Mathf.Max(splineNodeHitTol, playerSpeed * Time.smoothDeltaTime))
                 {
                     SplineArrivedAtTarget();
                 }

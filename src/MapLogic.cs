@@ -187,8 +187,8 @@ public class MapLogic : MonoBehaviour {
 				
 				playerMarker.transform.rotation = Quaternion.identity;
 			
-				//	If close to target then finish in current state
-				if( Mathf.Abs(splineRatioCurrent - splineRatioTarget) < splineNodeHitTol ) {
+				//	If within one frame's step of the target then finish in current state
+				if( Mathf.Abs(splineRatioCurrent - splineRatioTarget) < Mathf.Max(splineNodeHitTol, playerSpeed * Time.smoothDeltaTime) ) {
 					//	Stop splining ourselves around
 					SplineArrivedAtTarget();
 				}
