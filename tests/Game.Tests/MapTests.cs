@@ -102,6 +102,7 @@ public class MapTests : EngineTest
 		Assert.Equal("available", nodes[1].GetComponent<SpriteRenderer>().sprite.name);
 		Assert.Equal("score12", nodes[2].transform.GetChild(0).GetComponent<SpriteRenderer>().sprite.name);
 		Assert.Equal("score3", nodes[0].transform.GetChild(0).GetComponent<SpriteRenderer>().sprite.name);
+		Assert.True(nodes[0].GetComponent<Animation>().IsPlaying("Scale-Node"));
 
 		Tap(nodes[2].transform.position.x, nodes[2].transform.position.y);
 		Assert.Equal(1, TimesPlayed(AudioMgr.AudioClipId.CLIP_NODE_NOT_AVAILABLE));

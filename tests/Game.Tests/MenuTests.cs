@@ -192,6 +192,8 @@ public class MenuTests : EngineTest
 		Assert.Equal(new Vector3(1, 1, 0), Ghosts[1].transform.position);
 		Assert.Equal(new Vector3(2, 2, 0), Ghosts[2].transform.position);
 		Assert.False(credits.particlesDrag.isPlaying);
+		EngineHost.Run(1.5f);
+		Assert.All(Ghosts, g => Assert.False(g.GetComponent<Renderer>().enabled));
 
 		credits.GotoOptions();
 		EngineHost.Step();

@@ -88,6 +88,7 @@ public class PostcardTests : EngineTest
 			.Select(c => c.GetComponent<FlipPostcardScript>()).ToArray();
 		Assert.All(cards, c => Assert.True(c.isFlipped));
 		Assert.True(Puzzle(1).GetComponent<BoxCollider2D>().enabled);
+		Assert.Equal((true, 1f), (Puzzle(1).GetComponent<Renderer>().enabled, Puzzle(1).GetComponent<Renderer>().material.color.a));
 		Assert.Equal(1f, Puzzle(1).GetComponent<Renderer>().material.GetFloat("_EffectBlend"));
 		Assert.Equal(0f, Puzzle(2).GetComponent<Renderer>().material.GetFloat("_EffectBlend"));
 		Assert.Equal((true, true, false, true), (Lit(2, "starL"), Lit(2, "starM"), Lit(2, "starR"), Lit(2, "starRempty")));
