@@ -102,7 +102,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static bool HasKey(string key) => Values.ContainsKey(key);
 		public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out string v) ? v : defaultValue;
 		public static void SetInt(string key, int value) { Values[key] = value.ToString(); }
