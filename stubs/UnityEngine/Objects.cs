@@ -52,8 +52,6 @@ namespace UnityEngine
 		public Transform transform { get; private set; }
 		public string tag { get; set; } = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
-
 		// A RectTransform among the types replaces the plain Transform, as in Unity.
 		public GameObject(string name, params Type[] types)
 		{
