@@ -14,9 +14,7 @@ SceneManager.sceneLoaded += (scene, mode) =>
 
 SceneManager.LoadScene("Title");
 EngineHost.Run(1f);
-EngineHost.MouseDown(Scenes.Screen(0, 0));
-EngineHost.Step();
-EngineHost.MouseUp(Scenes.Screen(0, 0));
+Scenes.Tap(0, 0);
 EngineHost.Run(0.1f);
 Console.WriteLine("Tapped the title; scene: " + SceneManager.GetActiveScene().name + " loaded");
 
@@ -45,9 +43,5 @@ int stars = GameObject.FindGameObjectsWithTag("FullStars").Count(s => s.GetCompo
 Console.WriteLine("Complete: " + puzzle.piecesOkText.text + ", " + puzzle.movesText.text + ", " + stars + " stars");
 Console.WriteLine("Saved progress: level 0 complete " + progress.completeArray[0] + ", attempts " + progress.attemptsTakenArray[0] + ", best stars " + progress.starsArray[0] + ", hints " + progress.hintPotCount);
 
-Vector2 tap = Scenes.Screen(0, 0);
-EngineHost.MouseDown(tap);
-EngineHost.Step();
-EngineHost.MouseUp(tap);
-EngineHost.Step();
+Scenes.Tap(0, 0);
 Console.WriteLine("Tapped the finished puzzle; back to " + SceneManager.GetActiveScene().name);

@@ -140,6 +140,17 @@ public static class Scenes
 		EngineHost.RegisterPrefab("Prefabs/cell-diag-fill", fill);
 	}
 
+	// A press and release at one world point, as a player's tap; the point is taken before the
+	// tap, since a scene it loads has a camera of its own.
+	public static void Tap(float x, float y)
+	{
+		Vector2 at = Screen(x, y);
+		EngineHost.MouseDown(at);
+		EngineHost.Step();
+		EngineHost.MouseUp(at);
+		EngineHost.Step();
+	}
+
 	// Drags with the mouse as a player would: press, move over several frames, release.
 	public static void Drag(Vector3 from, Vector3 to, int frames = 10)
 	{

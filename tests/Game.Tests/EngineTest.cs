@@ -40,14 +40,7 @@ public abstract class EngineTest : IDisposable
 		EngineHost.Step();
 	}
 
-	protected static void Tap(float x, float y)
-	{
-		Vector2 at = Scenes.Screen(x, y);
-		EngineHost.MouseDown(at);
-		EngineHost.Step();
-		EngineHost.MouseUp(at);
-		EngineHost.Step();
-	}
+	protected static void Tap(float x, float y) => Scenes.Tap(x, y);
 
 	protected static int TimesPlayed(AudioMgr.AudioClipId clip) =>
 		AudioMgr.audioMgr.m_audioClipSrc.played.Count(c => c.name == clip.ToString());
