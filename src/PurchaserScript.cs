@@ -6,6 +6,8 @@ public class PurchaserScript : MonoBehaviour, IStoreListener
 {
     private static IStoreController m_StoreController;          // The Unity Purchasing system.
     private static IExtensionProvider m_StoreExtensionProvider; // The store-specific Purchasing subsystems.
+    private static PurchaserScript m_OpenPurchaser;             // The shop open now, which takes the store's answers.
+    private static bool m_StoreCanMakePayments;                 // What the store said, kept for later shop visits.
 
 	[HideInInspector]
 	public delegate void MyCallback();
@@ -34,6 +36,8 @@ public class PurchaserScript : MonoBehaviour, IStoreListener
 
     void Start()
     {
+		m_OpenPurchaser = this;
+		canMakePayments = m_StoreCanMakePayments;
 		if (m_StoreController == null) InitializePurchasing();
     }
     
@@ -51,6 +55,7 @@ public class PurchaserScript : MonoBehaviour, IStoreListener
         if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
             canMakePayments = builder.Configure<IAppleConfiguration>().canMakePayments;
+            m_StoreCanMakePayments = canMakePayments;
         }
 
         //consumable or non-consumable items that influence purchase eligibility
@@ -152,6 +157,8 @@ public class PurchaserScript : MonoBehaviour, IStoreListener
 
     public void OnInitialized(IStoreController controller, IExtensionProvider extensions)
     {
+        // The store keeps the first visit's listener: hand its answers to the shop open now.
+        if (m_OpenPurchaser != this) { m_OpenPurchaser.OnInitialized(controller, extensions); return; }
         // Purchasing has succeeded initializing. Collect our Purchasing references.
         Debug.Log("*IAP* OnInitialized: PASS");
         
@@ -166,6 +173,7 @@ public class PurchaserScript : MonoBehaviour, IStoreListener
 
     public void OnInitializeFailed(InitializationFailureReason error)
     {
+        if (m_OpenPurchaser != this) { m_OpenPurchaser.OnInitializeFailed(error); return; }
         // Purchasing set-up has not succeeded. Check error for reason. Consider sharing this reason with the user.
         Debug.Log("*IAP* OnInitializeFailed InitializationFailureReason:" + error);
 
@@ -190,6 +198,7 @@ public class PurchaserScript : MonoBehaviour, IStoreListener
 
     public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args)
     {
+        if (m_OpenPurchaser != this) return m_OpenPurchaser.ProcessPurchase(args);
         // A consumable product has been purchased by this user.
         if (String.Equals(args.purchasedProduct.definition.id, kProductIDConsumableHints, StringComparison.Ordinal))
         {
@@ -226,6 +235,7 @@ public class PurchaserScript : MonoBehaviour, IStoreListener
 
     public void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason)
     {
+        if (m_OpenPurchaser != this) { m_OpenPurchaser.OnPurchaseFailed(product, failureReason); return; }
         Debug.Log(string.Format("*IAP* OnPurchaseFailed: FAIL. Product: '{0}', PurchaseFailureReason: {1}", product.definition.storeSpecificId, failureReason));
 
         if ( purchaserGeneralCallback != null)

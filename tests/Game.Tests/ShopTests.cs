@@ -13,7 +13,7 @@ public class ShopTests : EngineTest
 	public ShopTests()
 	{
 		// The store controller lives in static fields, as in a running game; each test is a new process.
-		foreach (string field in new[] { "m_StoreController", "m_StoreExtensionProvider" })
+		foreach (string field in new[] { "m_StoreController", "m_StoreExtensionProvider", "m_OpenPurchaser", "m_StoreCanMakePayments" })
 			typeof(PurchaserScript).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		PurchasingStandIn.Catalogue[PurchaserScript.kProductIDConsumableHints] = (0.99m, "USD");
 		PurchasingStandIn.Catalogue[PurchaserScript.kProductIDNonConsumableUnlockLevels] = (2.99m, "EUR");
@@ -92,6 +92,25 @@ public class ShopTests : EngineTest
 		shop.GotoMenu();
 		EngineHost.Step();
 		Assert.Equal("Main-Menu", ActiveScene);
+	}
+
+	[Fact]
+	public void ASecondVisitInOneRunGetsTheStoresAnswers()
+	{
+		// The store stays initialised from the first visit; the statics are cleared only once.
+		Application.platform = RuntimePlatform.IPhonePlayer;
+		Open();
+		Assert.Equal("IAP Failed. There was a problem with the payment.", Press(shop.PressItem3));
+		shop.GotoMenu();
+		EngineHost.Step();
+
+		Open();
+		Assert.True(shop.GetComponent<PurchaserScript>().canMakePayments);
+		Assert.Equal("0.99 USD", shop.item1PriceText.text);
+		Assert.Equal("IAP Failed. There was a problem with the payment.", Press(shop.PressItem1));
+		PurchasingStandIn.Pays = true;
+		Assert.StartsWith("Periodic adverts have been disabled", Press(shop.PressItem3));
+		Assert.True(LevelProgressControl.control.iapDisableAds);
 	}
 
 	[Fact]
