@@ -243,6 +243,8 @@ public class MapLogic : MonoBehaviour {
 	void SplineArrivedAtTarget() {
 		// Snap exactly onto the target so a later tap on this node matches with ==.
 		splineRatioCurrent = splineRatioTarget;
+		splinePathRef.place2d(playerMarker.transform, splineRatioCurrent);
+		playerMarker.transform.rotation = Quaternion.identity;
 		
 		dustTrailParticles.Stop();
 		playerState = PlayerState.PLAYER_STILL;

@@ -178,12 +178,12 @@ public class MapTests : EngineTest
 		return map;
 	}
 
-	// The map stops the marker where its last step took it, within a step of the node.
+	// The last step of a walk stops short of the node; arriving puts the marker on it.
 	void WalkTo(int node)
 	{
 		Tap(nodes[node].transform.position.x, nodes[node].transform.position.y);
 		EngineHost.Run(0.5f);
-		Assert.Equal(nodes[node], nodes.OrderBy(n => Vector3.Distance(n.transform.position, marker.transform.position)).First());
+		AssertMarkerOn(node);
 	}
 
 	[Fact]
