@@ -397,10 +397,15 @@ public class MainLogic : MonoBehaviour
         // shifting to tray positions
         for (int i = 0; i < piecesArray.Length; i++)
         {
-            // Locked pieces stay at their solution position and never enter the tray.
+            // Locked pieces stay at their solution position and never enter the tray; there they
+            // claim their grid cells as placed pieces do.
             if(puzzleLoader.pieceList[i].isLocked == false)
             {
                 PlacePieceInTray(i);
+            }
+            else
+            {
+                UpdatePieceSolutionGridData(i, pieceScriptsArray[i].pieceIndex);
             }
         }
 
