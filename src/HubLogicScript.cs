@@ -320,8 +320,8 @@ public class HubLogicScript : MonoBehaviour
 
     /// <summary>
     /// Slides all three grids one screen to the left and switches the path once the 0.75 s
-    /// animation ends. During the slide the buttons are disabled and the marker is hidden, so
-    /// nothing else can start.
+    /// animation ends. During the slide the buttons are disabled, the marker is hidden and a
+    /// second swipe is ignored, so nothing else can start.
     /// </summary>
     public void ChapterNext()
     {
@@ -330,7 +330,7 @@ public class HubLogicScript : MonoBehaviour
             isSwiping=false;
         }
 
-        if (currChapter >= 2)
+        if (currChapter >= 2 || IsInvoking("NextTransitionComplete"))
         {
             return;
         }
@@ -344,6 +344,9 @@ public class HubLogicScript : MonoBehaviour
 
         playerMarker.GetComponent<Renderer>().enabled = false;
         playerMarker.GetComponent<Transform>().GetChild(0).GetComponent<Renderer>().enabled = false;
+        // A walk on the old chapter's path ends here; the marker restarts on the new path.
+        playerState = PlayerState.PLAYER_STILL;
+        dustTrailParticles.Stop();
 
         chapterGridsArray[0].GetComponent<Animation>().Play("Slide-Left-16");
         chapterGridsArray[1].GetComponent<Animation>().Play("Slide-Left-16");
@@ -361,7 +364,7 @@ public class HubLogicScript : MonoBehaviour
             isSwiping=false;
         }
 
-        if (currChapter <= 1)
+        if (currChapter <= 1 || IsInvoking("PreviousTransitionComplete"))
         {
             return;
         }
@@ -375,6 +378,9 @@ public class HubLogicScript : MonoBehaviour
 
         playerMarker.GetComponent<Renderer>().enabled = false;
         playerMarker.GetComponent<Transform>().GetChild(0).GetComponent<Renderer>().enabled = false;
+        // A walk on the old chapter's path ends here; the marker restarts on the new path.
+        playerState = PlayerState.PLAYER_STILL;
+        dustTrailParticles.Stop();
 
         chapterGridsArray[0].GetComponent<Animation>().Play("Slide-Right-16");
         chapterGridsArray[1].GetComponent<Animation>().Play("Slide-Right-16");

@@ -195,6 +195,8 @@ namespace UnityEngine
 
 		internal static void Invoke(MonoBehaviour owner, string methodName, float delay) { invokes.Add((owner, methodName, time + delay)); }
 
+		internal static bool IsInvoking(MonoBehaviour owner, string methodName) => invokes.Any(i => i.owner == owner && i.method == methodName);
+
 		// Runs an action in the next frame, as an answer from an asynchronous service would come.
 		internal static void Later(Action action) { later.Add((frame + 1, action)); }
 

@@ -128,12 +128,22 @@ public class MapTests : EngineTest
 	[Fact]
 	public void TheHubChangesChapterAndComesBackOnTheNodeOfAReturn()
 	{
+		Load("Title", Scenes.Title);
+		LevelProgressControl.control.iapUnlockLevels = true;
 		HubLogicScript hub = OpenHub();
+		// The chapter change ends the walk to node 1, and a second swipe during the slide does nothing.
+		Tap(nodes[1].transform.position.x, nodes[1].transform.position.y);
 		hub.ChapterNext();
 		Assert.All(GameObject.FindGameObjectsWithTag("hubgrid"), g => Assert.True(g.GetComponent<Animation>().IsPlaying("Slide-Left-16")));
 		Assert.False(marker.GetComponent<Renderer>().enabled);
+		EngineHost.MouseDown(Scenes.Screen(6, 0));
+		EngineHost.Step();
+		EngineHost.MouseMove(Scenes.Screen(2, 0));
+		EngineHost.Step();
+		EngineHost.MouseUp(Scenes.Screen(2, 0));
 		EngineHost.Run(0.8f);
 		AssertMarkerOn(6);
+		Assert.False(dialog.GetComponent<Animation>().IsPlaying("Slide-Dialog-In"));
 		Assert.True(marker.GetComponent<Renderer>().enabled);
 		Assert.False(hub.nextButton.interactable);
 		Assert.True(hub.prevButton.interactable);
