@@ -472,8 +472,12 @@ public class MainLogic : MonoBehaviour
         {
             Debug.Log("Pixelgrams quit mid play. Accumulating play time.");
         }
-        // The timer is rounded to whole seconds before it is added to the stored total.
-        AccumulatePlayTime(Mathf.RoundToInt(timer));
+        // The timer is rounded to whole seconds before it is added to the stored total; a solved
+        // puzzle added it on completion already.
+        if(puzzleState != PuzzleState.PUZZLE_COMPLETE_SEQUENCE && puzzleState != PuzzleState.PUZZLE_COMPLETE)
+        {
+            AccumulatePlayTime(Mathf.RoundToInt(timer));
+        }
     }
 
 	void Update ()

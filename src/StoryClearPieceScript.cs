@@ -23,7 +23,8 @@ public class StoryClearPieceScript : MonoBehaviour {
 
 	/// <summary>
 	/// A random 0–1 s delay staggers pieces. Then about 20 steps of 0.1 s each rotate by rotAngle
-	/// and move further each step as t grows. Afterwards the piece is deactivated.
+	/// and move further along clearVector, in world space, each step as t grows. Afterwards the
+	/// piece is deactivated.
 	/// </summary>
 	IEnumerator ClearSchedule()
 	{
@@ -34,7 +35,7 @@ public class StoryClearPieceScript : MonoBehaviour {
 		while (t < 2.0f)
 		{
 			transform.Rotate(0.0f, 0.0f, rotAngle);
-			transform.Translate(clearVector.x * 0.1f * t, clearVector.y * 0.1f * t, 0.0f);
+			transform.position += new Vector3(clearVector.x * 0.1f * t, clearVector.y * 0.1f * t, 0.0f);
 		
 			yield return new WaitForSeconds(0.1f);
 			t += 0.1f;
