@@ -136,12 +136,7 @@ public class MapTests : EngineTest
 		hub.ChapterNext();
 		Assert.All(GameObject.FindGameObjectsWithTag("hubgrid"), g => Assert.True(g.GetComponent<Animation>().IsPlaying("Slide-Left-16")));
 		Assert.False(marker.GetComponent<Renderer>().enabled);
-		EngineHost.MouseDown(Scenes.Screen(6, 0));
-		EngineHost.Step();
-		EngineHost.MouseMove(Scenes.Screen(2, 0));
-		EngineHost.Step();
-		EngineHost.MouseUp(Scenes.Screen(2, 0));
-		EngineHost.Run(0.8f);
+		Scenes.Drag(new Vector3(8, 0, 0), Vector3.zero);
 		AssertMarkerOn(6);
 		Assert.False(dialog.GetComponent<Animation>().IsPlaying("Slide-Dialog-In"));
 		Assert.True(marker.GetComponent<Renderer>().enabled);
