@@ -65,7 +65,7 @@ public class PostcardLogic : MonoBehaviour {
 			pcShadowScript.Flip();
 			pcFlipShadowScript.Flip();
 			// Play puzzle deposit sound
-			AudioMgr.audioMgr.PlayClipOneShot( 15 );
+			AudioMgr.audioMgr.PlayClipOneShot( (int)AudioMgr.AudioClipId.CLIP_FLIP_POSTCARD );
 		}
 		
 		if ( MusicMgr.musicMgr.m_audioTrackSrc.isPlaying ) {
@@ -105,7 +105,7 @@ public class PostcardLogic : MonoBehaviour {
 					selectedPuzzle = hit.transform.gameObject;
 					
 					// Play selector sound
-					AudioMgr.audioMgr.PlayClipOneShot( 14 );
+					AudioMgr.audioMgr.PlayClipOneShot( (int)AudioMgr.AudioClipId.CLIP_SELECT_LEVEL );
 				}
 			}
 		}
@@ -190,7 +190,7 @@ public class PostcardLogic : MonoBehaviour {
 				puzzlesArray[i].transform.Find( "starRempty" ).GetComponent<SpriteRenderer>().enabled = true;
 
 				if ( index == LevelProgressControl.control.puzzleReturnId ) {
-					AudioMgr.audioMgr.PlayClipOneShot( 21 );
+					AudioMgr.audioMgr.PlayClipOneShot( (int)AudioMgr.AudioClipId.CLIP_RX_STAR_3 );
 					awardParticles.transform.position = puzzlesArray[i].transform.position;
 					awardParticles.GetComponent<RadialParticlesScript>().Reset( true );
 				}
@@ -208,7 +208,7 @@ public class PostcardLogic : MonoBehaviour {
 					dialogBox.GetComponent<Animation>().Play( "Slide-PC-Dialog-In" );
 					dialogGel.GetComponent<Animation>().Play( "Fade-In-Gel" );
 					isDialogOpen = true;
-					AudioMgr.audioMgr.PlayClipOneShot( 12 );
+					AudioMgr.audioMgr.PlayClipOneShot( (int)AudioMgr.AudioClipId.CLIP_CHAPTER_SLIDE );
 					dialogActive = true;
 					flipButton.interactable = false;
 					backButton.interactable = false;
@@ -222,12 +222,12 @@ public class PostcardLogic : MonoBehaviour {
 					LevelProgressControl.control.hintPotCount = Mathf.Clamp( LevelProgressControl.control.hintPotCount, 0, LevelProgressControl.HintPotMax);
 					long tempValueL = LevelProgressControl.control.hintPotCount ^ LevelProgressControl.CipherKey;
 					PlayerPrefs.SetString( "PuzzleColorKey", tempValueL.ToString() );
-					AudioMgr.audioMgr.PlayClipOneShot( 17 );
+					AudioMgr.audioMgr.PlayClipOneShot( (int)AudioMgr.AudioClipId.CLIP_POSTCARD_COMPLETE );
 					dialogText.text = dialogTextComplete;
 					dialogBox.GetComponent<Animation>().Play( "Slide-PC-Dialog-In" );
 					dialogGel.GetComponent<Animation>().Play( "Fade-In-Gel" );
 					isDialogOpen = true;
-					AudioMgr.audioMgr.PlayClipOneShot( 12 );
+					AudioMgr.audioMgr.PlayClipOneShot( (int)AudioMgr.AudioClipId.CLIP_CHAPTER_SLIDE );
 					dialogActive = true;
 					flipButton.interactable = false;
 					backButton.interactable = false;
@@ -272,7 +272,7 @@ public class PostcardLogic : MonoBehaviour {
 	
 	public void FlipToBackSide() {
 		if ( pcMainScript.isFlipped == false ) {
-			AudioMgr.audioMgr.PlayClipOneShot( 15 );
+			AudioMgr.audioMgr.PlayClipOneShot( (int)AudioMgr.AudioClipId.CLIP_FLIP_POSTCARD );
 			pcMainScript.Flip();
 			pcFlipScript.Flip();
 			pcShadowScript.Flip();
@@ -283,14 +283,14 @@ public class PostcardLogic : MonoBehaviour {
 	public void CollectHint() {
 		if (Debug.isDebugBuild) Debug.Log( "Collect Hint!" );
 		LevelProgressControl.control.IncrementHintPot();
-		AudioMgr.audioMgr.PlayClipOneShot( 18 );
+		AudioMgr.audioMgr.PlayClipOneShot( (int)AudioMgr.AudioClipId.CLIP_COLLECT_HINT );
 		collectButton.gameObject.SetActive(false);
 		collectButton.image.enabled = false;
 		dialogImageBonusHints.GetComponent<Image>().enabled = false;
 		dialogText.text = dialogTextFreeHint;
 		dialogBox.GetComponent<Animation>().Play( "Slide-PC-Dialog-In" );
 		dialogGel.GetComponent<Animation>().Play( "Fade-In-Gel" );
-		AudioMgr.audioMgr.PlayClipOneShot( 12 );
+		AudioMgr.audioMgr.PlayClipOneShot( (int)AudioMgr.AudioClipId.CLIP_CHAPTER_SLIDE );
 		dialogActive = true;
 		flipButton.interactable = false;
 		backButton.interactable = false;
@@ -304,7 +304,7 @@ public class PostcardLogic : MonoBehaviour {
 			flipButton.interactable = true;
 			backButton.interactable = true;
 			collectButton.interactable = true;
-			AudioMgr.audioMgr.PlayClipOneShot( 12 );
+			AudioMgr.audioMgr.PlayClipOneShot( (int)AudioMgr.AudioClipId.CLIP_CHAPTER_SLIDE );
 		}
 	}
 	
@@ -315,7 +315,7 @@ public class PostcardLogic : MonoBehaviour {
 	}
 	
 	public void GotoNodemap() {
-		AudioMgr.audioMgr.PlayClipOneShot( 3 );
+		AudioMgr.audioMgr.PlayClipOneShot( (int)AudioMgr.AudioClipId.CLIP_PRESS_BUTTON );
 		LevelProgressControl.control.postcardReturnId = postcardIndex;
 		SceneManager.LoadScene( "Hub" );
 	}

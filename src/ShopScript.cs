@@ -56,17 +56,17 @@ public class ShopScript : MonoBehaviour
 		// Music: no point in having multiple overlapping tracks.
 		if (MusicMgr.musicMgr.m_audioTrackSrc.isPlaying)
 		{
-			// Track 0 is queued and the current track faded out, rather than starting a second
-			// track on top.
-			if (MusicMgr.musicMgr.currentTrack != 0)
+			// The menu track is queued and the current track faded out, rather than starting a
+			// second track on top.
+			if (MusicMgr.musicMgr.currentTrack != MusicMgr.MusicTracks.MUSIC_MENU)
 			{
-				MusicMgr.musicMgr.PreparePendingTrack(0, true);
+				MusicMgr.musicMgr.PreparePendingTrack((int)MusicMgr.MusicTracks.MUSIC_MENU, true);
 				MusicMgr.musicMgr.FadeOutTrack();
 			}
 		}
 		else // No audio track playing at all (i.e. coming from loading screen after game start)
 		{
-			MusicMgr.musicMgr.PlayTrack(0, true);
+			MusicMgr.musicMgr.PlayTrack((int)MusicMgr.MusicTracks.MUSIC_MENU, true);
 		}
 	}
 
@@ -91,7 +91,7 @@ public class ShopScript : MonoBehaviour
 			// Ghosts are reused round-robin, e.g. with 3 ghosts the 4th tap reuses the first.
 			ghostIndex += 1;
 			ghostIndex %= ghostPiecesArray.Length;
-			AudioMgr.audioMgr.PlayClipOneShot (11);
+			AudioMgr.audioMgr.PlayClipOneShot ((int)AudioMgr.AudioClipId.CLIP_NULLPRESS);
 			
 		}
 		
@@ -117,7 +117,7 @@ public class ShopScript : MonoBehaviour
 	public void GotoMenu ()
 	{
 		
-		AudioMgr.audioMgr.PlayClipOneShot (3);
+		AudioMgr.audioMgr.PlayClipOneShot ((int)AudioMgr.AudioClipId.CLIP_PRESS_BUTTON);
 		SceneManager.LoadScene ("Main-Menu");
 	}
 	
@@ -128,7 +128,7 @@ public class ShopScript : MonoBehaviour
 		if (!CheckIosIapRestriction())
 			return;
 
-		AudioMgr.audioMgr.PlayClipOneShot (3);
+		AudioMgr.audioMgr.PlayClipOneShot ((int)AudioMgr.AudioClipId.CLIP_PRESS_BUTTON);
 
 		// A pack adds 25 hints. The purchase is refused if the total would reach or pass
 		// HintPotMax, so landing exactly on the maximum is also refused.
@@ -147,7 +147,7 @@ public class ShopScript : MonoBehaviour
 	
 		if (!CheckIosIapRestriction())
 			return;
-		AudioMgr.audioMgr.PlayClipOneShot (3);
+		AudioMgr.audioMgr.PlayClipOneShot ((int)AudioMgr.AudioClipId.CLIP_PRESS_BUTTON);
 		if(LevelProgressControl.control.iapUnlockLevels)
 		{
 			// Already bought: no need to buy - just for-warn.
@@ -163,7 +163,7 @@ public class ShopScript : MonoBehaviour
 	
 		if (!CheckIosIapRestriction())
 			return;
-		AudioMgr.audioMgr.PlayClipOneShot (3);
+		AudioMgr.audioMgr.PlayClipOneShot ((int)AudioMgr.AudioClipId.CLIP_PRESS_BUTTON);
 		if(LevelProgressControl.control.iapDisableAds)
 		{
 			// Already bought: no need to buy - just for-warn.
@@ -178,14 +178,14 @@ public class ShopScript : MonoBehaviour
 	{
 	
 
-		// Restore runs only on iOS. Elsewhere it just plays clip 11.
+		// Restore runs only on iOS. Elsewhere it just plays the empty-tap clip.
 		if (Application.platform != RuntimePlatform.IPhonePlayer)
 		{
-			AudioMgr.audioMgr.PlayClipOneShot (11);
+			AudioMgr.audioMgr.PlayClipOneShot ((int)AudioMgr.AudioClipId.CLIP_NULLPRESS);
 			return;
 		}
 	
-		AudioMgr.audioMgr.PlayClipOneShot (3);
+		AudioMgr.audioMgr.PlayClipOneShot ((int)AudioMgr.AudioClipId.CLIP_PRESS_BUTTON);
 		
 		purchaserScript.RestorePurchases();
 		
@@ -197,8 +197,8 @@ public class ShopScript : MonoBehaviour
 		dialogGel.GetComponent<Animation>().Play("Fade-Out-Gel");
 		// Closing the dialog is the only place the buttons are re-enabled.
 		SetButtonsInteractable(true);
-		AudioMgr.audioMgr.PlayClipOneShot (3);
-		AudioMgr.audioMgr.PlayClipOneShot (12);
+		AudioMgr.audioMgr.PlayClipOneShot ((int)AudioMgr.AudioClipId.CLIP_PRESS_BUTTON);
+		AudioMgr.audioMgr.PlayClipOneShot ((int)AudioMgr.AudioClipId.CLIP_CHAPTER_SLIDE);
 	}
 
 	
@@ -233,8 +233,8 @@ public class ShopScript : MonoBehaviour
 		dialogGel.GetComponent<Animation>().Play("Fade-In-Gel");
 		dialogText.text = "Sorry, the shop is currently experiencing technical issues.\n" + error;
 		SetButtonsInteractable(false);
-		AudioMgr.audioMgr.PlayClipOneShot (3);
-		AudioMgr.audioMgr.PlayClipOneShot (12);
+		AudioMgr.audioMgr.PlayClipOneShot ((int)AudioMgr.AudioClipId.CLIP_PRESS_BUTTON);
+		AudioMgr.audioMgr.PlayClipOneShot ((int)AudioMgr.AudioClipId.CLIP_CHAPTER_SLIDE);
 	
 	}
 
@@ -265,8 +265,8 @@ public class ShopScript : MonoBehaviour
 		dialogGel.GetComponent<Animation>().Play("Fade-In-Gel");
 		dialogText.text = message;
 		SetButtonsInteractable(false);
-		AudioMgr.audioMgr.PlayClipOneShot (3);
-		AudioMgr.audioMgr.PlayClipOneShot (12);
+		AudioMgr.audioMgr.PlayClipOneShot ((int)AudioMgr.AudioClipId.CLIP_PRESS_BUTTON);
+		AudioMgr.audioMgr.PlayClipOneShot ((int)AudioMgr.AudioClipId.CLIP_CHAPTER_SLIDE);
 		
 	}
 	
@@ -277,8 +277,8 @@ public class ShopScript : MonoBehaviour
 		dialogGel.GetComponent<Animation>().Play("Fade-In-Gel");
 		dialogText.text = error;
 		SetButtonsInteractable(false);
-		AudioMgr.audioMgr.PlayClipOneShot (3);
-		AudioMgr.audioMgr.PlayClipOneShot (12);
+		AudioMgr.audioMgr.PlayClipOneShot ((int)AudioMgr.AudioClipId.CLIP_PRESS_BUTTON);
+		AudioMgr.audioMgr.PlayClipOneShot ((int)AudioMgr.AudioClipId.CLIP_CHAPTER_SLIDE);
 	
 	}
 	
@@ -302,8 +302,8 @@ public class ShopScript : MonoBehaviour
 			dialogGel.GetComponent<Animation>().Play("Fade-In-Gel");
 			dialogText.text = "In App Purchases have been restricted on this device. Please seek the bill payers assistance.";
 			SetButtonsInteractable(false);
-			AudioMgr.audioMgr.PlayClipOneShot (3);
-			AudioMgr.audioMgr.PlayClipOneShot (12);
+			AudioMgr.audioMgr.PlayClipOneShot ((int)AudioMgr.AudioClipId.CLIP_PRESS_BUTTON);
+			AudioMgr.audioMgr.PlayClipOneShot ((int)AudioMgr.AudioClipId.CLIP_CHAPTER_SLIDE);
 
 		}
 			

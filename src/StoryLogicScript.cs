@@ -135,7 +135,7 @@ public class StoryLogicScript : MonoBehaviour
         if (hitInfo.transform.name == "Story-Globe")
         {
           selectedPiece = hitInfo.transform.gameObject;
-          AudioMgr.audioMgr.PlayClipOneShot(2);
+          AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_PIECE_FROM_TRAY);
         }
       }
 
@@ -178,7 +178,7 @@ public class StoryLogicScript : MonoBehaviour
           // Switching to MODE_STORY before the coroutine stops further input from restarting the
           // sequence.
           storyMode = StorySequenceMode.MODE_STORY;
-          AudioMgr.audioMgr.PlayClipOneShot(1);
+          AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_PIECE_TO_GRID);
 
           StartCoroutine("StartSequenceSchedule2");
         }
@@ -270,7 +270,7 @@ public class StoryLogicScript : MonoBehaviour
       }
       if (selectedPiece != null)
       {
-        AudioMgr.audioMgr.PlayClipOneShot(2);
+        AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_PIECE_FROM_TRAY);
         isDragging = true;
       }
     }
@@ -300,7 +300,7 @@ public class StoryLogicScript : MonoBehaviour
         {
           selectedPiece.transform.position = targetPosition;
           isDragging = false;
-          AudioMgr.audioMgr.PlayClipOneShot(1);
+          AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_PIECE_TO_GRID);
           // Each placed piece has its collider turned off below, so it cannot be picked again and
           // counted twice.
           numCorrect++;
@@ -481,7 +481,7 @@ public class StoryLogicScript : MonoBehaviour
     yield return new WaitForSeconds(1.0f);
 
     // Chop chop chop
-    AudioMgr.audioMgr.PlayClipOneShot(8);
+    AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_INTRO_KITZEL);
 
     part5Img.GetComponent<Renderer>().enabled = true;
 
@@ -508,7 +508,7 @@ public class StoryLogicScript : MonoBehaviour
     Vector3 camOrigin = Camera.main.transform.position;
     Vector3 camOffset = Vector3.zero;
 
-    AudioMgr.audioMgr.PlayClipOneShot(10);
+    AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_SOMETHING_HAPPENED);
     
     while (t < 1.0f)
     {
@@ -538,7 +538,7 @@ public class StoryLogicScript : MonoBehaviour
   /// </summary>
   public void SkipScene()
   {
-    AudioMgr.audioMgr.PlayClipOneShot(3);
+    AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_PRESS_BUTTON);
     SceneManager.LoadScene("Hub");
   }
 }

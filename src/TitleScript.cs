@@ -10,7 +10,7 @@ public class TitleScript : MonoBehaviour
   {
     // Caps the frame rate at 60.
     Application.targetFrameRate = 60;
-    AudioMgr.audioMgr.PlayClipOneShot(7);
+    AudioMgr.audioMgr.PlayClipOneShot((int)AudioMgr.AudioClipId.CLIP_LOADING);
   }
 
   void Update()
