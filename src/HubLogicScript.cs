@@ -118,16 +118,16 @@ public class HubLogicScript : MonoBehaviour
         
             if(nodesArray[p].GetComponent<NodeSelectScript>().postcardNodeState == NodeSelectScript.PostcardNodeState.PCARD_LOCKED)
             {
-                // Sprite 12 marks a locked node and 13 a fully completed pack. Otherwise the index
-                // is the count of levels still missing minus one, e.g. 12 per pack with 9 done
-                // gives index 2.
-                nodesArray[p].transform.GetChild(0).GetComponent<SpriteRenderer>().sprite = nodesArray[p].GetComponent<NodeSelectScript>().scoreSprites[12];
+                // SCORE_LOCK marks a locked node and SCORE_TICK a fully completed pack. Otherwise the
+                // index is the count of levels still missing minus one, e.g. 12 per pack with 9
+                // done gives index 2.
+                nodesArray[p].transform.GetChild(0).GetComponent<SpriteRenderer>().sprite = nodesArray[p].GetComponent<NodeSelectScript>().scoreSprites[(int)NodeSelectScript.PostcardNodeScoreState.SCORE_LOCK];
             }
             else
             {
                 if(packCompleted==LevelProgressControl.LevelsPerPack)
                 {
-                    nodesArray[p].transform.GetChild(0).GetComponent<SpriteRenderer>().sprite = nodesArray[p].GetComponent<NodeSelectScript>().scoreSprites[13];
+                    nodesArray[p].transform.GetChild(0).GetComponent<SpriteRenderer>().sprite = nodesArray[p].GetComponent<NodeSelectScript>().scoreSprites[(int)NodeSelectScript.PostcardNodeScoreState.SCORE_TICK];
                 }
                 else
                 {

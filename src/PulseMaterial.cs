@@ -22,7 +22,7 @@ public class PulseMaterial : MonoBehaviour {
 			if (waveCount >= 3) blendScale = 1f;
 		}
 		
-		float val = ( ( Mathf.Sin( 0.017453292f * pulseCounter ) + 1f ) * 0.5f ) * blendScale;
+		float val = ( ( Mathf.Sin( Mathf.Deg2Rad * pulseCounter ) + 1f ) * 0.5f ) * blendScale;
 		GetComponent<Renderer>().material.SetFloat("_Blend", val );
 	}
 	
@@ -31,7 +31,7 @@ public class PulseMaterial : MonoBehaviour {
 		pulseCounter = -90f;
 		waveCount = 0;
 		blendScale = 0.7f;
-		float val = ( ( Mathf.Sin( 0.017453292f * pulseCounter ) + 1f ) * 0.5f ) * blendScale;
+		float val = ( ( Mathf.Sin( Mathf.Deg2Rad * pulseCounter ) + 1f ) * 0.5f ) * blendScale;
 		GetComponent<Renderer>().material.SetFloat("_Blend", val );
 	}
 	
@@ -40,7 +40,7 @@ public class PulseMaterial : MonoBehaviour {
 		pulseCounter = -90f;
 		waveCount = 0;
 		blendScale = 0.7f;
-		float val = ( ( Mathf.Sin( 0.017453292f * pulseCounter ) + 1f ) * 0.5f ) * blendScale;
+		float val = ( ( Mathf.Sin( Mathf.Deg2Rad * pulseCounter ) + 1f ) * 0.5f ) * blendScale;
 		GetComponent<Renderer>().material.SetFloat("_Blend", val );
 	}
 }

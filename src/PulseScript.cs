@@ -28,7 +28,7 @@ public class PulseScript : MonoBehaviour {
             if (pulseCounter > 355f) pulseCounter = 0f;
 
             Color fadeColor = goRenderer.material.GetColor("_Color");
-            fadeColor.a = alphaTintDatum + (Mathf.Sin(0.017453292f * pulseCounter) * alphaTintRange);
+            fadeColor.a = alphaTintDatum + (Mathf.Sin(Mathf.Deg2Rad * pulseCounter) * alphaTintRange);
             goRenderer.material.SetColor("_Color", fadeColor);
         }
     }
