@@ -87,10 +87,10 @@ public class Grid {
 
 	}
 
-	public int ComputeGridRowFromCoord( int yYalue)
+	public int ComputeGridRowFromCoord( int yValue)
 	{	
 		
-		return yYalue + Mathf.RoundToInt(originOffsetY);
+		return yValue + Mathf.RoundToInt(originOffsetY);
 		
 	}
 
@@ -105,10 +105,10 @@ public class Grid {
 
 	}
 	
-	public int ComputeGridRowFromCoord( float yYalue)
+	public int ComputeGridRowFromCoord( float yValue)
 	{	
 		
-		return (int) ((yYalue + originOffsetY)*cellHeightRecipricol);
+		return (int) ((yValue + originOffsetY)*cellHeightRecipricol);
 		
 	}
 

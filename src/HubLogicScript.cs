@@ -96,11 +96,11 @@ public class HubLogicScript : MonoBehaviour
         // nodesArray holds at least NumberOfPacks nodes.
         for (int p = 0; p < LevelProgressControl.NumberOfPacks; p++)
         {
-            int packLevelMaxMod = p * LevelProgressControl.LevelsPerPack;
+            int packBaseIndex = p * LevelProgressControl.LevelsPerPack;
             int packCompleted = 0;
             for (int j = 0; j < LevelProgressControl.LevelsPerPack; j++)
             {
-                int actualLevelIndex = packLevelMaxMod + j;
+                int actualLevelIndex = packBaseIndex + j;
                 packCompleted += LevelProgressControl.control.completeArray[(actualLevelIndex)];
             }
 
@@ -538,38 +538,38 @@ public class HubLogicScript : MonoBehaviour
     void CreateChapterPath(int chapterNum)
     {
         Vector3[] path;
-        Transform[] transformArrayMod;
+        Transform[] chapterTransformArray;
 
         if(chapterNum ==1)
         {
-            transformArrayMod = transformArrayCh1;
+            chapterTransformArray = transformArrayCh1;
         }
         else if ( chapterNum == 2)
         {
-            transformArrayMod = transformArrayCh2;
+            chapterTransformArray = transformArrayCh2;
         }
         else
         {
             // Any chapter other than 2 falls back to chapter 1's anchors.
-            transformArrayMod = transformArrayCh1;
+            chapterTransformArray = transformArrayCh1;
         }
 
         // Each segment between consecutive anchors becomes one cubic Bezier of four points: start
         // twice, end twice, so the control points sit on the anchors and the segment is a straight
         // line. With 5 anchors this gives 16 points and 4 segments; fewer than 2 anchors gives an
         // empty path.
-        path = new Vector3[(transformArrayMod.Length - 1) * 4];
+        path = new Vector3[(chapterTransformArray.Length - 1) * 4];
         int pathIndex = 0;
 
-        for (int i = 0; i < transformArrayMod.Length - 1; i++)
+        for (int i = 0; i < chapterTransformArray.Length - 1; i++)
         {
-            path[pathIndex] = transformArrayMod[i].position;
+            path[pathIndex] = chapterTransformArray[i].position;
             pathIndex++;
-            path[pathIndex] = transformArrayMod[i].position;
+            path[pathIndex] = chapterTransformArray[i].position;
             pathIndex++;
-            path[pathIndex] = transformArrayMod[i + 1].position;
+            path[pathIndex] = chapterTransformArray[i + 1].position;
             pathIndex++;
-            path[pathIndex] = transformArrayMod[i + 1].position;
+            path[pathIndex] = chapterTransformArray[i + 1].position;
             pathIndex++;
         }
 

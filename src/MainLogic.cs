@@ -533,8 +533,8 @@ public class MainLogic : MonoBehaviour
                             Debug.Log("MouseButtonDown 0");
                         }
                         
-                        bool isOverTray_ = isOverTray(wpos.y, trayDivider.transform.position.y);
-                        if(isOverTray_ == true)
+                        bool touchOverTray = isOverTray(wpos.y, trayDivider.transform.position.y);
+                        if(touchOverTray == true)
                         {
                             int bindex = FindClosestPieceInTray(wpos.x, wpos.y, trayTouchThreshold);
                             if(bindex != -1)
@@ -596,7 +596,7 @@ public class MainLogic : MonoBehaviour
                             {
                                 CreateShadowPiece();
 
-                                if(isOverTray_ == false)
+                                if(touchOverTray == false)
                                 {
                                     // A piece flagged as unplaced never claimed grid cells.
                                     // Clearing for it would reset cells that another piece may
@@ -620,7 +620,7 @@ public class MainLogic : MonoBehaviour
                                 selectedPiece.GetComponent<PieceScript>().pieceState = PieceScript.PieceState.PIECE_SELECTED;
                                 dragInputState = DragInputState.DRAG_HELD;
 
-                                if(isOverTray_ == false)
+                                if(touchOverTray == false)
                                 {
                                     pickupAnchorOffset.x = selectedPiece.transform.position.x - wpos.x;
                                     pickupAnchorOffset.y = selectedPiece.transform.position.y - wpos.y;
@@ -639,8 +639,7 @@ public class MainLogic : MonoBehaviour
                                 }
 
                                 
-                                bool isOverTray__ = isOverTray(wpos.y, trayDivider.transform.position.y);
-                                if(isOverTray__ == true)
+                                if(touchOverTray == true)
                                 {
                                     scaleCurr = trayPieceScale;
 
@@ -741,8 +740,8 @@ public class MainLogic : MonoBehaviour
             if(dragInputState == DragInputState.DRAG_HELD)
             {
                 
-                bool isOverTray_ = isOverTray(wpos.y, trayDivider.transform.position.y);
-                if(isOverTray_ == true)
+                bool touchOverTray = isOverTray(wpos.y, trayDivider.transform.position.y);
+                if(touchOverTray == true)
                 {
                     //-> snap to tray slot
                     //-> scale down

@@ -27,15 +27,15 @@ public class PuzzleSelectScript : MonoBehaviour {
 	IEnumerator ProcessFadeIn()
 	{
 	
-		float gruntVal = 0.0f;
-		while (gruntVal <= 1.0f)
+		float alphaValue = 0.0f;
+		while (alphaValue <= 1.0f)
 		{
 			Color newColor = GetComponent<Renderer>().material.color;
-			newColor.a = gruntVal;
+			newColor.a = alphaValue;
 			GetComponent<Renderer>().material.color = newColor;
 		
 			yield return new WaitForSeconds(0.02f);
-			gruntVal += 0.1f;
+			alphaValue += 0.1f;
 		} 
 		
 		// Now set to end conditions
