@@ -47,7 +47,7 @@ public class EmoticonScript : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 
-		numEmoticons = (int)System.Enum.GetNames(typeof(EmoticonType)).Length;
+		numEmoticons = System.Enum.GetNames(typeof(EmoticonType)).Length;
 		// Range is exclusive at the top, so the first emote comes after 1 to 3 moves.
 		turnsUntilEmote = UnityEngine.Random.Range(1,4);
 	

@@ -189,7 +189,7 @@ public class HubLogicScript : MonoBehaviour
 
         if (Input.GetMouseButtonDown(0))
         {
-            Vector2 clickPos = (Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition);
+            Vector2 clickPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             RaycastHit2D hit = Physics2D.Raycast(clickPos, Vector2.zero, 20.0f);
 
             // While the arrival dialog is on screen, every click is ignored, both swipes and node
